@@ -1,0 +1,20 @@
+using Android.OS;
+
+namespace VirtualFidelityCard
+{
+	/// <summary>
+	/// Base dialog fragment; sets a dialog theme explicitly only on API 10 and below.
+	/// </summary>
+	public class MyDialogFragment : Android.Support.V4.App.DialogFragment
+	{
+		public MyDialogFragment()
+		{
+			if ((int)Build.VERSION.SdkInt <= 10)
+			{
+				int style = StyleNormal;
+				int theme = Resource.Style.Theme_AppCompat_Light_Dialog;
+				SetStyle(style, theme);
+			}
+		}
+	}
+}
