@@ -23,6 +23,9 @@ namespace FCMClient {
         }
 
         void SendRegistrationToServer(string token) {
+            VFCApp.AccountManager.PushRegistrationToken = token;
+            VFCApp.AccountManager.SaveCommonData();
+            MyFirebaseMessagingService.SendRegistrationToServer(token, this);
         }
     }
 }

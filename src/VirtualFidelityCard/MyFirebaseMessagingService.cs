@@ -95,7 +95,7 @@ namespace VirtualFidelityCard
         // caller, and the method returns before registration finishes.
         public static async void SendRegistrationToServer(string token, Context context)
         {
-            WindowsAzure.Messaging.NotificationHub notificationHub = new WindowsAzure.Messaging.NotificationHub("VirtualFidelityCard", "Endpoint=sb://<your-namespace>.servicebus.windows.net/;SharedAccessKeyName=DefaultListenSharedAccessSignature;SharedAccessKey=<your-listen-key>", context);
+            WindowsAzure.Messaging.NotificationHub notificationHub = new WindowsAzure.Messaging.NotificationHub(Constants.NotificationHubName, Constants.ListenConnectionString, context);
             List<string> regTags = new List<string>();
             // Without a login result, the device is registered with no tags, so only untagged
             // broadcasts reach it until a later call sends the customer tags.
