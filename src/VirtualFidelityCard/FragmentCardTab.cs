@@ -118,15 +118,18 @@ namespace VirtualFidelityCard
 			
 			tvCardCode.Text = this.Resources.GetString(Resource.String.codiceCliente) + ": " + VFCApp.FCData.CustomerLoginResult.Customer.CardCode;
 			
-			// Only narrow barcodes open the full-screen view on tap. Each UpdateTab call adds one
-			// more handler, so a tap can start it several times.
+			// Only narrow barcodes open the full-screen view on tap. UpdateTab runs on every resume,
+			// so the handler is taken off before it is added, and a tap starts the view once.
 			if (writer.Options.Width <= 480)
 			{
-				ivBarCode.Click += (c,e) => 
-				{
-					this.Activity.StartActivity(typeof(ShowBarCodeActivity));
-				};
+				ivBarCode.Click -= BarCodeClick;
+				ivBarCode.Click += BarCodeClick;
 			}			
+		}
+
+		void BarCodeClick(object sender, EventArgs e)
+		{
+			this.Activity.StartActivity(typeof(ShowBarCodeActivity));
 		}
 	}
 }

@@ -120,31 +120,28 @@ namespace FidelityCardMobileLibrary.Jobs {
             ui.GoBackToLoginScreen();
         }
 
-        public void DoGetCustomerRewards(bool silent) {
-            Exec(api.GetCustomerRewards, (result) => {
+        /// <summary>
+        /// Loads one of the customer's lists into the global data, then refreshes the balance.
+        /// </summary>
+        void DoGetCustomerList<T>(Func<APIListResult<T>> call, Action<APIListResult<T>> store, bool silent) {
+            Exec(call, (result) => {
                 if (Succeeded(result, silent)) {
-                    data.CurrentCustomerRewards = result;
+                    store(result);
                     ui.UpdateBalance();
                 }
             }, silent);
+        }
+
+        public void DoGetCustomerRewards(bool silent) {
+            DoGetCustomerList(api.GetCustomerRewards, (list) => data.CurrentCustomerRewards = list, silent);
         }
 
         public void DoGetCustomerSubscriptions(bool silent) {
-            Exec(api.GetCustomerSubscriptions, (result) => {
-                if (Succeeded(result, silent)) {
-                    data.CurrentCustomerSubscriptions = result;
-                    ui.UpdateBalance();
-                }
-            }, silent);
+            DoGetCustomerList(api.GetCustomerSubscriptions, (list) => data.CurrentCustomerSubscriptions = list, silent);
         }
 
         public void DoGetCustomerRepeatPurchases(bool silent) {
-            Exec(api.GetCustomerRepeatPurchases, (result) => {
-                if (Succeeded(result, silent)) {
-                    data.CurrentCustomerRepeatPurchases = result;
-                    ui.UpdateBalance();
-                }
-            }, silent);
+            DoGetCustomerList(api.GetCustomerRepeatPurchases, (list) => data.CurrentCustomerRepeatPurchases = list, silent);
         }
 
         public void DoGetRewards(bool silent, Action<APIListResult<Reward>> callback) {
