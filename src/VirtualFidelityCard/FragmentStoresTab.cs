@@ -245,10 +245,10 @@ namespace VirtualFidelityCard
             {
                 if (!tb.Checked)
                 {
-                    storeaAdapter.SetStores(VFCApp.FCData.CurrentStores);
-                    // Distances are updated after the list has been sorted, so the order reflects
-                    // the previous distances until the next update.
+                    // Distances are updated before the list is sorted, so freshly searched stores
+                    // are ordered by their distance too.
                     VFCApp.Jobs.UpdateStoresDistance();
+                    storeaAdapter.SetStores(VFCApp.FCData.CurrentStores);
                     Activity.RunOnUiThread(() => { storeaAdapter.NotifyDataSetChanged(); });
                     return;
                 }

@@ -24,9 +24,10 @@ namespace FidelityCardMobileLibrary.Jobs {
         readonly AccountManager accountManager;
 
         /// <summary>
-        /// The business's web page is shown at most once per login.
+        /// The business's web page is shown at most once per login made in this session; a
+        /// saved account's auto-login is none, so it starts as shown.
         /// </summary>
-        bool webPageShown;
+        bool webPageShown = true;
 
         public CustomerJobs(CustomerUserInterface ui, APIRunner runner, APICalls api, CustomerGlobalData data, CustomerUtils utils, AccountManager accountManager) {
             this.ui = ui;
