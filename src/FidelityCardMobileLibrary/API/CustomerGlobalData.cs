@@ -16,8 +16,6 @@ namespace FidelityCardMobileLibrary.API {
     /// The logged-in customer's data shared by every screen.
     /// </summary>
     public class CustomerGlobalData {
-        readonly CustomerUtils utils;
-
         public CustomerLoginResult CustomerLoginResult;
         public GeoPosition CurrentGeoPosition;
         public List<Reward> CurrentCustomerRewards;
@@ -26,8 +24,10 @@ namespace FidelityCardMobileLibrary.API {
         public List<Reward> CurrentCatalogue;
         public List<Store> CurrentStores;
 
+        /// <summary>
+        /// The data needs none of the device's services yet; the app hands them in all the same.
+        /// </summary>
         public CustomerGlobalData(CustomerUtils utils) {
-            this.utils = utils;
         }
 
         public void Init() {
