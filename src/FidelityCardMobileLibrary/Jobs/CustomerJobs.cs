@@ -145,11 +145,18 @@ namespace FidelityCardMobileLibrary.Jobs {
             DoGetCustomerList(api.GetCustomerRepeatPurchases, (list) => data.CurrentCustomerRepeatPurchases = list, silent);
         }
 
-        public void DoGetRewards(bool silent, Action<APIListResult<Reward>> callback) {
-            Exec(api.GetRewards, (result) => {
+        /// <summary>
+        /// Hands a list answer to the screen's callback, after showing its error if any.
+        /// </summary>
+        void DoGetList<T>(Func<APIListResult<T>> call, bool silent, Action<APIListResult<T>> callback) {
+            Exec(call, (result) => {
                 Succeeded(result, silent);
                 callback(result);
             }, silent);
+        }
+
+        public void DoGetRewards(bool silent, Action<APIListResult<Reward>> callback) {
+            DoGetList(api.GetRewards, silent, callback);
         }
 
         /// <summary>
@@ -177,17 +184,11 @@ namespace FidelityCardMobileLibrary.Jobs {
         }
 
         public void DoGetCustomerMoviments(PeriodFilterModel filter, bool silent, Action<APIListResult<CustomerMoviment>> callback) {
-            Exec(() => api.GetCustomerMoviments(filter), (result) => {
-                Succeeded(result, silent);
-                callback(result);
-            }, silent);
+            DoGetList(() => api.GetCustomerMoviments(filter), silent, callback);
         }
 
         public void DoGetStores(bool silent, string text, Action<APIListResult<Store>> callback) {
-            Exec(() => api.GetStores(text), (result) => {
-                Succeeded(result, silent);
-                callback(result);
-            }, silent);
+            DoGetList(() => api.GetStores(text), silent, callback);
         }
 
         /// <summary>
