@@ -15,7 +15,6 @@ namespace Android.Graphics
 		public static Color Black => new Color(unchecked((int)0xFF000000));
 		public static Color White => new Color(-1);
 		public static Color Red => new Color(unchecked((int)0xFFFF0000));
-		public int ToArgb() => argb;
 		public static implicit operator int(Color c) => c.argb;
 		public override string ToString() => "#" + argb.ToString("X8");
 	}
