@@ -164,6 +164,7 @@ namespace VirtualFidelityCard
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
+			locMgr?.RemoveUpdates(this);
 			VFCApp.FCData.CustomerLoginResult = null;
 		}
 

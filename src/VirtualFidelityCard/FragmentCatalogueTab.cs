@@ -154,12 +154,14 @@ namespace VirtualFidelityCard
             row.FindViewById<TextView>(Resource.Id.tvMovName).Text = "Punti: " + rew.GetPointsDescription();
 
             // The image is set only when the file exists. A recycled row whose reward has no image
-            // keeps the ImageView contents from its previous use.
+            // is cleared of the image from its previous use.
             if (rew.Product.ImageID > 0 && System.IO.File.Exists(VFCApp.Utils.ImageIDFilename(rew.Product.ImageID)))
             {
                 ImageView img = row.FindViewById<ImageView>(Resource.Id.ivImg);
                 parentFragment.Activity.RunOnUiThread(() => (VFCApp.Utils as AndroidCustomerUtils).LoadImageView(img, VFCApp.Utils.ImageIDFilename(rew.Product.ImageID)));
             }
+            else
+                row.FindViewById<ImageView>(Resource.Id.ivImg).SetImageBitmap(null);
 
             return row;
         }

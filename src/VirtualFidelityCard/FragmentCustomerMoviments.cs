@@ -78,6 +78,9 @@ namespace VirtualFidelityCard
 
             VFCApp.Jobs.DoGetCustomerMoviments(fp, false, (result) =>
             {
+                // The dialog may have been closed while the request ran: nothing is left to fill.
+                if (Activity == null) return;
+
                 if (result.ErrorMsg == "")
                 {
                     // The list is replaced and then refreshed on the UI thread. The callback may

@@ -195,9 +195,9 @@ namespace VirtualFidelityCard
             keyTimer = new System.Timers.Timer(1000);
             keyTimer.Elapsed += (sender, e) =>
             {
-                // If the fragment is detached when the timer fires, Activity is null and this call
-                // throws.
-                this.Activity.RunOnUiThread(() =>
+                // If the fragment is detached when the timer fires, Activity is null and the search
+                // is dropped.
+                this.Activity?.RunOnUiThread(() =>
                 {
                     DoSearch();
                 });
@@ -209,6 +209,14 @@ namespace VirtualFidelityCard
             });
 
             return v;
+        }
+
+        // The timer belongs to this view: it is stopped with it, so it cannot fire for a view that
+        // is gone.
+        public override void OnDestroyView()
+        {
+            base.OnDestroyView();
+            keyTimer.Stop();
         }
 
         void ListViewItemClick(object sender, AdapterView.ItemClickEventArgs e)
@@ -285,8 +293,7 @@ namespace VirtualFidelityCard
 
         protected override void OnStart()
         {
-            // OnStart here calls base.OnResume, not base.OnStart.
-            base.OnResume();
+            base.OnStart();
             VFCApp.SetFragmentActivity(this);
             wbMap.LoadUrl("file:///android_asset/WebContent/map.html");
 

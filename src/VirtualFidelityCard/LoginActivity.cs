@@ -78,13 +78,11 @@ namespace VirtualFidelityCard
 				// Zero is sent as the BAID while the field is hidden.
 				int cs = 0;
 				if (etBAID.Visibility == Android.Views.ViewStates.Visible) {
-					if (etBAID.Text.Trim() == "") {
+					// Blank, non-numeric or overflowing input gets the invalidBAID message.
+					if (etBAID.Text.Trim() == "" || !Int32.TryParse(etBAID.Text, out cs)) {
 						VFCApp.UI.ShowMessage(Resources.GetString(Resource.String.invalidBAID), null);
 						return;
 					}
-					// Int32.Parse throws on non-numeric or overflowing input; only blank input is
-					// checked above.
-					cs = Int32.Parse(etBAID.Text);
 				}
 				
 				VFCApp.Jobs.DoCustomerLogin(

@@ -57,8 +57,9 @@ namespace VirtualFidelityCard
                 if (isApplicationInTheBackground())
                 {
                     // The notification ID doubles as the request code, so each new notification
-                    // replaces the previous pending intent and the previous notification.
-                    var pendingIntent = PendingIntent.GetActivity(this, ShowNotificationActivity.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot);
+                    // replaces the previous notification, and UpdateCurrent puts its extras in the
+                    // previous pending intent.
+                    var pendingIntent = PendingIntent.GetActivity(this, ShowNotificationActivity.NOTIFICATION_ID, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent);
 
                     var notificationBuilder = new NotificationCompat.Builder(this, ShowNotificationActivity.CHANNEL_ID)
                         .SetSmallIcon(Resource.Drawable.logo)
@@ -91,8 +92,8 @@ namespace VirtualFidelityCard
             SendRegistrationToServer(VFCApp.AccountManager.PushRegistrationToken, this);
         }
 
-        // async void means exceptions thrown by the registration are not returned to either
-        // caller, and the method returns before registration finishes.
+        // async void: the method returns before registration finishes, and a failed registration
+        // is logged here, since no caller could observe it.
         public static async void SendRegistrationToServer(string token, Context context)
         {
             WindowsAzure.Messaging.NotificationHub notificationHub = new WindowsAzure.Messaging.NotificationHub(Constants.NotificationHubName, Constants.ListenConnectionString, context);
@@ -110,11 +111,18 @@ namespace VirtualFidelityCard
             }
             // Register blocks on network I/O, so it runs on a pool thread instead of the calling
             // thread.
-            await System.Threading.Tasks.Task.Run(() =>
+            try
             {
-                var regID = notificationHub.Register(token, regTags.ToArray()).RegistrationId;
-                Log.Debug(TAG, "Successful update registration of ID " + regID);
-            });
+                await System.Threading.Tasks.Task.Run(() =>
+                {
+                    var regID = notificationHub.Register(token, regTags.ToArray()).RegistrationId;
+                    Log.Debug(TAG, "Successful update registration of ID " + regID);
+                });
+            }
+            catch (Exception e)
+            {
+                Log.Debug(TAG, "Registration failed: " + e.Message);
+            }
         }
     }
 }

@@ -67,13 +67,14 @@ namespace Android.App
 		public IWindowManager WindowManager => new Wm(GetType().GetCustomAttributes(typeof(ActivityAttribute), true).OfType<ActivityAttribute>().FirstOrDefault()?.ScreenOrientation == ScreenOrientation.Landscape);
 		public View CurrentFocus => D.Focused != null && Windows().Contains(D.Focused.Root) ? D.Focused : null;
 
-		protected virtual void OnCreate(Bundle savedInstanceState) { }
-		protected virtual void OnStart() { }
-		protected virtual void OnRestart() { }
-		protected virtual void OnResume() { }
-		protected virtual void OnPause() { }
-		protected virtual void OnStop() { }
-		protected virtual void OnDestroy() { }
+		string called;
+		protected virtual void OnCreate(Bundle savedInstanceState) { called = "onCreate"; }
+		protected virtual void OnStart() { called = "onStart"; }
+		protected virtual void OnRestart() { called = "onRestart"; }
+		protected virtual void OnResume() { called = "onResume"; }
+		protected virtual void OnPause() { called = "onPause"; }
+		protected virtual void OnStop() { called = "onStop"; }
+		protected virtual void OnDestroy() { called = "onDestroy"; }
 		protected virtual void OnNewIntent(Intent intent) { }
 		protected virtual void OnSaveInstanceState(Bundle outState) { }
 		protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
@@ -91,20 +92,28 @@ namespace Android.App
 
 		internal IEnumerable<View> Windows() => new[] { Content }.Concat(Dialogs.Select(d => d.Root)).Where(v => v != null);
 
-		internal void Create() { St = 1; OnCreate(null); Frags(1); }
-		internal void Start(bool restart) { if (restart) OnRestart(); Frags(2); OnStart(); St = 2; }
+		// As Android does, a lifecycle method that does not call through to its base fails.
+		void Super(Action on, string name)
+		{
+			called = null;
+			on();
+			if (called != name) throw new Android.Util.SuperNotCalledException("Activity " + GetType().Name + " did not call through to super." + name + "()");
+		}
+
+		internal void Create() { St = 1; Super(() => OnCreate(null), "onCreate"); Frags(1); }
+		internal void Start(bool restart) { if (restart) Super(OnRestart, "onRestart"); Frags(2); Super(OnStart, "onStart"); St = 2; }
 		internal void Resume()
 		{
-			OnResume(); St = 3; D.Resumed = this; Resumed();
+			Super(OnResume, "onResume"); St = 3; D.Resumed = this; Resumed();
 			if (Menu == null) { Menu = new Menu(); OnCreateOptionsMenu(Menu); }
 		}
-		internal void Pause() { Frags(2); OnPause(); St = 2; if (D.Resumed == this) D.Resumed = null; }
-		internal void Stop() { Frags(1); OnStop(); St = 1; WasStopped = true; }
+		internal void Pause() { Frags(2); Super(OnPause, "onPause"); St = 2; if (D.Resumed == this) D.Resumed = null; }
+		internal void Stop() { Frags(1); Super(OnStop, "onStop"); St = 1; WasStopped = true; }
 		internal void Destroy()
 		{
 			if (St == 3) Pause();
 			if (St == 2) Stop();
-			Frags(0); OnDestroy(); St = 0; Destroyed = true; Dialogs.Clear();
+			Frags(0); Super(OnDestroy, "onDestroy"); St = 0; Destroyed = true; Dialogs.Clear();
 		}
 		internal void NewIntent(Intent intent) => OnNewIntent(intent);
 		internal virtual void Frags(int state) { }
@@ -220,10 +229,32 @@ namespace Android.App
 	[Flags]
 	public enum PendingIntentFlags { UpdateCurrent = 0x8000000, CancelCurrent = 0x10000000, NoCreate = 0x20000000, OneShot = 0x40000000 }
 
+	// As Android keeps them: one per request code and intent (extras aside), reused with its first extras
+	// unless UpdateCurrent or CancelCurrent is given; a OneShot one is cancelled once sent.
 	public class PendingIntent : Java.Lang.Object
 	{
 		internal Intent Intent;
-		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent { Intent = intent };
+		bool oneShot;
+		string key;
+
+		public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+		{
+			var d = context.D;
+			string key = requestCode + " " + intent.Component?.FullName + " " + intent.Action + " " + intent.Data;
+			lock (d.Pending)
+			{
+				if (!d.Pending.TryGetValue(key, out var p) || (flags & PendingIntentFlags.CancelCurrent) != 0)
+					d.Pending[key] = p = new PendingIntent { Intent = intent, oneShot = (flags & PendingIntentFlags.OneShot) != 0, key = key };
+				else if ((flags & PendingIntentFlags.UpdateCurrent) != 0) p.Intent = intent;
+				return p;
+			}
+		}
+
+		internal Intent Send(Droid d)
+		{
+			if (oneShot) lock (d.Pending) if (d.Pending.TryGetValue(key, out var p) && p == this) d.Pending.Remove(key);
+			return Intent;
+		}
 	}
 
 	public enum Importance { Foreground = 100, Background = 400 }

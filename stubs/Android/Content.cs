@@ -168,6 +168,8 @@ namespace Android.OS
 
 namespace Android.Util
 {
+	public class SuperNotCalledException : Exception { public SuperNotCalledException(string message) : base(message) { } }
+
 	public static class Log
 	{
 		static int W(string level, string tag, string msg) { Droid.Current?.AddLog(level + "/" + tag + ": " + msg); return 0; }
@@ -274,6 +276,7 @@ namespace Android.Locations
 		internal LocationManager(Droid d) { this.d = d; }
 		public string GetBestProvider(Criteria criteria, bool enabledOnly) => "gps";
 		public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener) { lock (d.LocListeners) if (!d.LocListeners.Contains(listener)) d.LocListeners.Add(listener); }
+		public void RemoveUpdates(ILocationListener listener) { lock (d.LocListeners) d.LocListeners.Remove(listener); }
 		public Location GetLastKnownLocation(string provider) => d.LastLocation;
 	}
 }

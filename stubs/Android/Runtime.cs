@@ -67,6 +67,7 @@ namespace Android.Runtime
 		internal readonly List<Notification> Notifications = new List<Notification>();
 		internal readonly HashSet<string> Channels = new HashSet<string>();
 		internal readonly Dictionary<string, Prefs> Prefs = new Dictionary<string, Prefs>();
+		internal readonly Dictionary<string, PendingIntent> Pending = new Dictionary<string, PendingIntent>();
 		internal readonly List<Android.Locations.ILocationListener> LocListeners = new List<Android.Locations.ILocationListener>();
 		internal Android.Locations.Location LastLocation;
 		internal Application Application;

@@ -1,6 +1,6 @@
 // Stands in for the Firebase (Firebase.Iid, Firebase.Messaging), Google Play services (Android.Gms.Common)
 // and Azure notification hub (WindowsAzure.Messaging) bindings: tokens and messages come from the device's
-// commands, and a hub registration is only recorded.
+// commands, and a hub registration is only recorded (it fails without a network, as the hub's call does).
 using System.Collections.Generic;
 using System.Threading;
 using Android.Content;
@@ -56,6 +56,7 @@ namespace WindowsAzure.Messaging
 
 		public Registration Register(string pnsHandle, params string[] tags)
 		{
+			if (!d.Network) throw new System.Net.Http.HttpRequestException("Unable to resolve host: the notification hub needs a network");
 			int n = Interlocked.Increment(ref d.Registrations);
 			d.Record("hub: " + name + " " + (string.IsNullOrEmpty(pnsHandle) ? "(no token)" : pnsHandle) + " " + (tags.Length == 0 ? "(no tags)" : string.Join(",", tags)));
 			return new Registration { RegistrationId = "reg-" + n };

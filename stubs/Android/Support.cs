@@ -40,6 +40,7 @@ namespace Android.Support.V4.App
 		public virtual void OnCreate(Bundle savedInstanceState) { }
 		public virtual AView OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) => null;
 		public virtual void OnResume() { }
+		public virtual void OnDestroyView() { }
 	}
 
 	public class DialogFragment : Fragment
@@ -119,6 +120,7 @@ namespace Android.Support.V4.App
 			if (f.St > 0 && s < 1)
 			{
 				df?.Drop();
+				if (f.View != null) f.OnDestroyView();
 				f.View?.parent?.RemoveView(f.View);
 				f.View = null; f.St = 0; f.Act = null;
 			}

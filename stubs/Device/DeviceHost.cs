@@ -130,7 +130,7 @@ namespace VirtualFidelityCard.Device
 						Notification n;
 						lock (d.Notifications) n = d.Notifications.LastOrDefault() ?? throw new DeviceError("no notification");
 						if (n.AutoCancel) lock (d.Notifications) d.Notifications.Remove(n);
-						if (n.Intent != null) d.Launch(n.Intent.Intent.AddFlags(ActivityFlags.NewTask));
+						if (n.Intent != null) d.Launch(n.Intent.Send(d).AddFlags(ActivityFlags.NewTask));
 					});
 					break;
 				case "open": Ui(() => d.Open(new Intent(Intent.ActionView, Android.Net.Uri.Parse(A(0))).AddFlags(ActivityFlags.NewTask))); break;

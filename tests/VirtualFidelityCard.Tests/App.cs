@@ -73,6 +73,9 @@ namespace VirtualFidelityCard.Tests
 		// The server restarts with its seed: every session token it gave is forgotten.
 		public void RestartServer() { StopServer(); StartServer(); }
 
+		// Freezes or thaws the server's process: meanwhile the app's requests wait for their answer.
+		public void PauseServer(bool pause) => Process.Start("kill", new[] { pause ? "-STOP" : "-CONT", server.Id.ToString() }).WaitForExit();
+
 		// The device restarts on the same folder: the app starts again from its launcher.
 		public void Restart() { Device?.Stop(); Device = new DeviceHost(Folder, mac, network); Device.Start(); }
 

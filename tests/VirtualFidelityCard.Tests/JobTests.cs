@@ -171,8 +171,9 @@ namespace VirtualFidelityCard.Tests
 			Assert.Contains("#1 ListText1: TextView \"Spremuta d'arancia\" | ListText0: TextView \"Acquistati: 2\"", s);
 		}
 
+		// Closed while its request waits, the dialog leaves nothing for the late answer to fill.
 		[Fact]
-		public void Job11_Movements_PeriodSpinnerFilters_RowsShowDateTypeAmounts()
+		public void Job11_Movements_PeriodSpinnerFilters_RowsShowDateTypeAmounts_ClosedBeforeTheAnswer()
 		{
 			using var app = new App();
 			app.Login("mario.rossi", "mario");
@@ -184,6 +185,14 @@ namespace VirtualFidelityCard.Tests
 			Assert.Contains("lvMoviments: ListView (2)", s);
 			Assert.Contains("#0 tvMovDate: TextView \"" + DateTime.Today.ToString("dd/MM/yy", CultureInfo.InvariantCulture)
 				+ " 00:00\" | tvMovName: TextView \"Acquisto\" | tvMovAmountOfPurchase: TextView \"Importo: 4,50 €\" | tvMovPoints: TextView \"Punti: 4\"\n", s);
+			app.Do("back");
+			app.Device.MaxWaitMs = 2000;
+			app.PauseServer(true);
+			s = app.Do("item listViewOperations 3", "back", "back");
+			Assert.DoesNotContain("FragmentCustomerMoviments", s);
+			app.PauseServer(false);
+			app.Device.WaitQuiet();
+			app.Screen();
 		}
 
 		// The three ClaimingModeType descriptions: Point, Both, PointsWithClaime.
@@ -317,6 +326,7 @@ namespace VirtualFidelityCard.Tests
 			Assert.Contains("editTextUsername: EditText \"mario.rossi\"", s);
 		}
 
+		// A second message in the background replaces the untapped notification, extras included.
 		[Fact]
 		public void Job19_PushMessage_DialogInForeground_NotificationInBackground()
 		{
@@ -324,7 +334,7 @@ namespace VirtualFidelityCard.Tests
 			var s = app.Do("push title=Ciao body=Benvenuto");
 			Assert.Contains("[ShowNotificationActivity]", s);
 			Assert.Contains("== alert \"Ciao\": Benvenuto", s);
-			s = app.Do("press OK", "home", "push title=Promo body=Sconto");
+			s = app.Do("press OK", "home", "push title=Vecchio body=Prima", "push title=Promo body=Sconto");
 			Assert.Contains("notification: Promo / Sconto", s);
 			Assert.DoesNotContain("== alert", s);
 			s = app.Do("notification");

@@ -15,7 +15,7 @@ namespace VirtualFidelityCard.Tests
 		}
 
 		[Fact]
-		public void Login_UserAtSeveralBusinesses_AsksBAID_RefusesBlank_ThenLogsIn()
+		public void Login_UserAtSeveralBusinesses_AsksBAID_RefusesBlankAndTooLong_ThenLogsIn()
 		{
 			const string msg = "== alert: Il nome utente è registrato presso più attività: inserisci il codice dell’attività";
 			using var app = new App();
@@ -24,18 +24,23 @@ namespace VirtualFidelityCard.Tests
 			Assert.Contains(msg, s);
 			s = app.Do("press OK", "tap buttonLogin");
 			Assert.Contains(msg, s);
+			s = app.Do("press OK", "type editTextBAID 99999999999", "tap buttonLogin");
+			Assert.Contains(msg, s);
 			Assert.Equal("LoginActivity", app.Device.TopActivity);
 			s = app.Do("press OK", "type editTextBAID 2", "tap buttonLogin");
 			Assert.Contains("Codice cliente: vfc2001", s);
 		}
 
+		// A push token that can't reach the hub is still kept.
 		[Fact]
-		public void Login_WithoutNetwork_SaysConnectionUnavailable()
+		public void Login_WithoutNetwork_SaysConnectionUnavailable_NewTokenKept()
 		{
 			using var app = new App(network: false);
 			var s = app.Login("mario.rossi", "mario");
 			Assert.Contains("== alert: Connessione a internet non disponibile", s);
 			Assert.Equal("LoginActivity", app.Device.TopActivity);
+			app.Do("press OK", "token tok-1");
+			Assert.Contains("<string name=\"pushregistrationtoken\">tok-1</string>", app.Prefs);
 		}
 
 		// versionCode 1 in the manifest; PointsToString keeps at most two decimals.

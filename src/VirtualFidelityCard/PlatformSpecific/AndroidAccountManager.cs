@@ -75,7 +75,8 @@ namespace VirtualFidelityCard.PlatformSpecific {
         /// </summary>
         public override void SaveAccount(int ind) {
             try { 
-                string loginResult = JsonConvert.SerializeObject(Accounts[ind].LoginResult);
+                // An account without a login result is stored as "", which LoadAccount reads as none.
+                string loginResult = Accounts[ind].LoginResult == null ? "" : JsonConvert.SerializeObject(Accounts[ind].LoginResult);
 
                 ISharedPreferencesEditor edit = (UI as AndroidCustomerUserInterface).context.GetSharedPreferences("vfcapp", FileCreationMode.Private).Edit();
 

@@ -117,12 +117,13 @@ namespace VirtualFidelityCard.PlatformSpecific {
             BitmapFactory.Options options = new BitmapFactory.Options();
             // Decodes at half width and height, a quarter of the pixels, to reduce memory use.
             options.InSampleSize = 2;
-            FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read);
-            Bitmap bitmap = BitmapFactory.DecodeStream(fs, null, options);
-            iv.SetImageBitmap(bitmap);
+            using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read)) {
+                Bitmap bitmap = BitmapFactory.DecodeStream(fs, null, options);
+                iv.SetImageBitmap(bitmap);
 
-            fs.Flush();
-            fs.Close();
+                fs.Flush();
+                fs.Close();
+            }
         }
     }
 }
