@@ -155,13 +155,13 @@ namespace VirtualFidelityCard
 
             // The image is set only when the file exists. A recycled row whose reward has no image
             // is cleared of the image from its previous use.
+            ImageView img = row.FindViewById<ImageView>(Resource.Id.ivImg);
             if (rew.Product.ImageID > 0 && System.IO.File.Exists(VFCApp.Utils.ImageIDFilename(rew.Product.ImageID)))
             {
-                ImageView img = row.FindViewById<ImageView>(Resource.Id.ivImg);
                 parentFragment.Activity.RunOnUiThread(() => (VFCApp.Utils as AndroidCustomerUtils).LoadImageView(img, VFCApp.Utils.ImageIDFilename(rew.Product.ImageID)));
             }
             else
-                row.FindViewById<ImageView>(Resource.Id.ivImg).SetImageBitmap(null);
+                img.SetImageBitmap(null);
 
             return row;
         }

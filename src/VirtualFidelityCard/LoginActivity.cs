@@ -79,7 +79,7 @@ namespace VirtualFidelityCard
 				int cs = 0;
 				if (etBAID.Visibility == Android.Views.ViewStates.Visible) {
 					// Blank, non-numeric or overflowing input gets the invalidBAID message.
-					if (etBAID.Text.Trim() == "" || !Int32.TryParse(etBAID.Text, out cs)) {
+					if (!Int32.TryParse(etBAID.Text, out cs)) {
 						VFCApp.UI.ShowMessage(Resources.GetString(Resource.String.invalidBAID), null);
 						return;
 					}
