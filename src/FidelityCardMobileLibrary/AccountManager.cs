@@ -17,13 +17,13 @@ namespace FidelityCardMobileLibrary {
         /// <summary>
         /// Reads the shared settings and returns how many accounts are saved.
         /// </summary>
-        public abstract int LoadCommonaData();
+        public abstract int LoadCommonData();
         public abstract void SaveCommonData();
         public abstract void SaveAccount(int ind);
         public abstract CustomerAccountData LoadAccount(int ind);
 
         public void Load() {
-            int count = LoadCommonaData();
+            int count = LoadCommonData();
             Accounts = new List<CustomerAccountData>();
             for (int i = 0; i < count; i++) {
                 Accounts.Add(LoadAccount(i));

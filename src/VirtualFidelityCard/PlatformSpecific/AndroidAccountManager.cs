@@ -31,15 +31,15 @@ namespace VirtualFidelityCard.PlatformSpecific {
         /// Reads shared settings and returns the number of saved accounts; on any error reports it
         /// and returns 0, so no accounts are loaded.
         /// </summary>
-        public override int LoadCommonaData() {
+        public override int LoadCommonData() {
             try {
                 ISharedPreferences shar = (UI as AndroidCustomerUserInterface).context.GetSharedPreferences("vfcapp", FileCreationMode.Private);
 
                 AutoLogin = shar.GetBoolean("autologin", false);
-                CurrentAccountInd = (int)shar.GetInt("currentaccountind", 0);
+                CurrentAccountInd = shar.GetInt("currentaccountind", 0);
                 this.PushRegistrationToken = shar.GetString("pushregistrationtoken", "");
 
-                return (int)shar.GetInt("numaccounts", 0);
+                return shar.GetInt("numaccounts", 0);
             }
             catch {
                 UI.ShowMessage("Errore loading preferences");
@@ -54,7 +54,7 @@ namespace VirtualFidelityCard.PlatformSpecific {
                 edit.PutBoolean("autologin", AutoLogin);
                 // The stored count comes from the Accounts list, so accounts are read back by
                 // index from 0 to this count minus one.
-                edit.PutInt("numaccounts", Accounts.Count());
+                edit.PutInt("numaccounts", Accounts.Count);
                 edit.PutInt("currentaccountind", CurrentAccountInd);
                 edit.PutString("pushregistrationtoken", PushRegistrationToken);
 
