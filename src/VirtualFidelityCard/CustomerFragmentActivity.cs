@@ -45,7 +45,7 @@ namespace VirtualFidelityCard
 
 			if (VFCApp.FCData.IsActiveACircuit) {
 				TabList[2].Name = Resources.GetString(Resource.String.offersTab);
-					locMgr = GetSystemService("location") as LocationManager;
+					locMgr = GetSystemService(LocationService) as LocationManager;
 
 					Criteria crit = new Criteria ();
 					crit.Accuracy = Accuracy.Fine;
@@ -147,7 +147,7 @@ namespace VirtualFidelityCard
 
 			if (scheme != null)
 			{
-				VFCApp.FCData.CustomerLoginResult.Customer.Flags |= 0x02;
+				VFCApp.FCData.CustomerLoginResult.Customer.Flags |= (int)FidelityCardMobileLibrary.Models.CustomerFlags.DontAskForFBLike;
 				Android.Net.Uri data = intent.Data;
                 if (data != null)
                 {

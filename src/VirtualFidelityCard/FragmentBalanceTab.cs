@@ -80,9 +80,9 @@ namespace VirtualFidelityCard
 				VFCApp.Jobs.DoGetCustomerSubscriptions(true);
 				VFCApp.Jobs.DoGetCustomerRepeatPurchases(true);
 
-				// Flag bit 0x02 is also set when the card activity opens from a "fidapp" link;
+				// The DontAskForFBLike flag is also set when the card activity opens from a "fidapp" link;
 				// while it is clear the reward login page opens.
-				if ((VFCApp.FCData.CustomerLoginResult.Customer.Flags & 0x02) == 0) {
+				if ((VFCApp.FCData.CustomerLoginResult.Customer.Flags & (int)FidelityCardMobileLibrary.Models.CustomerFlags.DontAskForFBLike) == 0) {
 					VFCApp.UI.Navigate("https://app.vendor.example/CustomerFBLogin/LogonForReward?customerID=" + VFCApp.FCData.CustomerLoginResult.Customer.CustomerID);
 				}
 

@@ -95,7 +95,7 @@ namespace VirtualFidelityCard
 			var display = Activity.WindowManager.DefaultDisplay;
 			Android.Graphics.Point size = new Point();
 			
-			if ((int)Build.VERSION.SdkInt > 11) { 
+			if (Build.VERSION.SdkInt > BuildVersionCodes.Honeycomb) { 
 				
 				display.GetSize(size);
 				// Width is at least 480 px; height is one sixteenth of the screen with a 50 px

@@ -9,7 +9,7 @@ namespace VirtualFidelityCard
 	{
 		public MyDialogFragment()
 		{
-			if ((int)Build.VERSION.SdkInt <= 10)
+			if (Build.VERSION.SdkInt <= BuildVersionCodes.GingerbreadMr1)
 			{
 				int style = StyleNormal;
 				int theme = Resource.Style.Theme_AppCompat_Light_Dialog;

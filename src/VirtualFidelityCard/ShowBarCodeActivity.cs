@@ -53,7 +53,7 @@ namespace VirtualFidelityCard {
             Android.Views.Display d = WindowManager.DefaultDisplay;
             Point size = new Point();
             // Width comes from the screen size on API levels above 11, with a fixed 480 otherwise.
-            if ((int)Build.VERSION.SdkInt > 11) {
+            if (Build.VERSION.SdkInt > BuildVersionCodes.Honeycomb) {
 
                 d.GetSize(size);
                 w.Options.Width = size.X;

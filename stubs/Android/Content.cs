@@ -148,7 +148,7 @@ namespace Android.OS
 		public void PutString(string key, string value) => map[key] = value;
 	}
 
-	public enum BuildVersionCodes { O = 26, P = 28 }
+	public enum BuildVersionCodes { GingerbreadMr1 = 10, Honeycomb = 11, O = 26, P = 28 }
 
 	public static class Build
 	{
