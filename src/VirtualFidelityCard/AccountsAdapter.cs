@@ -46,11 +46,10 @@ namespace VirtualFidelityCard {
 
             // An administrator ID of zero or less shows an empty code line rather than "Codice:
             // 0".
+            var adminCode = row.FindViewById<TextView>(Resource.Id.tvAdminCode);
             if (acc.BussinessAdministratorID > 0) {
-                var adminCode = row.FindViewById<TextView>(Resource.Id.tvAdminCode);
                 adminCode.Text = "Codice: " + acc.BussinessAdministratorID.ToString();
             } else {
-                var adminCode = row.FindViewById<TextView>(Resource.Id.tvAdminCode);
                 adminCode.Text = "";
             }
 

@@ -148,11 +148,6 @@ namespace VirtualFidelityCard
 			if (scheme != null)
 			{
 				VFCApp.FCData.CustomerLoginResult.Customer.Flags |= (int)FidelityCardMobileLibrary.Models.CustomerFlags.DontAskForFBLike;
-				Android.Net.Uri data = intent.Data;
-                if (data != null)
-                {
-                    String queryParameter = data.Query;
-                }
             }
 		}
 		
@@ -200,7 +195,7 @@ namespace VirtualFidelityCard
 					var fragment = TabList [i].fragment;
 					if (fragment != null) {
 							if (fragment.Activity != null)
-								(fragment as FragmentTab).UpdateTab ();
+								fragment.UpdateTab ();
 					}
 				}
 			} 
@@ -248,9 +243,6 @@ namespace VirtualFidelityCard
 				
 		public void OnTabSelected(Android.Support.V7.App.ActionBar.Tab tab, Android.Support.V4.App.FragmentTransaction ft)
 		{
-			var rl = (RelativeLayout) tab.CustomView;
-			tab.SetCustomView(rl);			
-			
 			var tag = TabList [tab.Position].Tag;
 			var fragment = TabList[tab.Position].fragment;
 			
@@ -277,14 +269,13 @@ namespace VirtualFidelityCard
 				break;
 			}
 			
-			TabList[tab.Position].fragment = fragment as FragmentTab;
+			TabList[tab.Position].fragment = fragment;
 			ft.Replace(Resource.Id.fragment_container, fragment);
 		}
 
 		public void OnTabUnselected(Android.Support.V7.App.ActionBar.Tab tab, Android.Support.V4.App.FragmentTransaction ft)
 		{
 			this.HideSoftKeyboard ();
-			var tag = tab.Tag.ToString();
 			var fragment = TabList[tab.Position].fragment;
 			if (fragment != null) {
 				ft.Hide(fragment);

@@ -59,11 +59,9 @@ namespace VirtualFidelityCard {
 
 		public override View GetView(int position, View convertView, ViewGroup parent)
 		{
-			var view = (RelativeLayout) convertView;
-			
 			// A fresh row is inflated every time and convertView is never reused; inflating with a
 			// null parent drops the layout params from the row's root.
-			view = (RelativeLayout) parentFragment.Activity.LayoutInflater.Inflate(Resource.Layout.CustomerRepeatedPurchasesRow, null);
+			var view = (RelativeLayout) parentFragment.Activity.LayoutInflater.Inflate(Resource.Layout.CustomerRepeatedPurchasesRow, null);
 			
 			var item = Items[position];
 

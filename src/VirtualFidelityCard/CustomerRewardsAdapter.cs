@@ -49,10 +49,9 @@ namespace VirtualFidelityCard
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var customerRewardsAdapterRow = convertView as RelativeLayout;
             // Every call inflates a fresh row and ignores convertView, so a new Click handler is
             // attached to a new button each time. A recycled row never ends up with two handlers.
-            customerRewardsAdapterRow = (RelativeLayout)parentFragment.Activity.LayoutInflater.Inflate(Resource.Layout.CustomerRewardsAdapterRow, null);
+            var customerRewardsAdapterRow = (RelativeLayout)parentFragment.Activity.LayoutInflater.Inflate(Resource.Layout.CustomerRewardsAdapterRow, null);
 
             Reward rew = this.Items[position];
 

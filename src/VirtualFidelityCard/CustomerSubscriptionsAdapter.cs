@@ -48,10 +48,9 @@ namespace VirtualFidelityCard
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var customerSubscriptionsAdapterRow = convertView as RelativeLayout;
             // A new row is always inflated and convertView is unused. It needs Activity to be
             // non-null, so the parent fragment must still be attached.
-            customerSubscriptionsAdapterRow = (RelativeLayout)parentFragment.Activity.LayoutInflater.Inflate(Resource.Layout.CustomerSubscriptionsAdapterRow, null);
+            var customerSubscriptionsAdapterRow = (RelativeLayout)parentFragment.Activity.LayoutInflater.Inflate(Resource.Layout.CustomerSubscriptionsAdapterRow, null);
 
             CustomerSubscription cs = this.Items[position];
 

@@ -108,10 +108,9 @@ namespace VirtualFidelityCard
 		}
 
 		private void ListViewItemClick(object sender, AdapterView.ItemClickEventArgs e) {			
-			var position = e.Position;
 			var ft = this.Activity.SupportFragmentManager.BeginTransaction();
 
-			switch(position) {
+			switch(e.Position) {
 			case 0:
 				// Rewards, subscriptions and repeat purchases open only when their list is
 				// non-null and non-empty; movements always open.

@@ -82,26 +82,14 @@ namespace VirtualFidelityCard
                 if (Activity == null) return;
 
                 if (result.ErrorMsg == "")
-                {
-                    // The list is replaced and then refreshed on the UI thread. The callback may
-                    // run off the UI thread, and an adapter must only be notified from the UI
-                    // thread.
                     adapter.Items = result.ToList<CustomerMoviment>();
-                    Activity.RunOnUiThread(() => { adapter.NotifyDataSetChanged(); });
-
-                }
                 else
                     adapter.Items.Clear();
 
-                // This notifies in both cases. In the error case it is what clears the rows from
-                // the screen.
+                // The rows are refreshed on the UI thread in both cases: the callback may run off
+                // the UI thread, and an adapter must only be notified from the UI thread.
                 Activity.RunOnUiThread(() => { adapter.NotifyDataSetChanged(); });
             });
-
-
-
-
-
         }
 
     }

@@ -147,7 +147,6 @@ namespace VirtualFidelityCard
         {
             var v = inflater.Inflate(Resource.Layout.FragmentStoresTab, container, false);
 
-            LinearLayout lT = v.FindViewById<LinearLayout>(Resource.Id.llStores);
             lvStores = v.FindViewById<ListView>(Resource.Id.lvStores);
             lvStores.ItemClick += ListViewItemClick;
 
@@ -288,7 +287,7 @@ namespace VirtualFidelityCard
             wbMap.SetWebChromeClient(new WebChromeClient());
             // Falls back to an empty JSON array when no parameters were passed, so
             // initialize([[]]) still gets valid input.
-            par = Intent.GetStringExtra("params") != null ? Intent.GetStringExtra("params") : "[]";
+            par = Intent.GetStringExtra("params") ?? "[]";
         }
 
         protected override void OnStart()

@@ -222,9 +222,7 @@ namespace VirtualFidelityCard
 
 		public bool IsPlayServicesAvailable()
 		{
-			int resultCode = GoogleApiAvailability.Instance.IsGooglePlayServicesAvailable(this);
-			if (resultCode != ConnectionResult.Success) return false;
-			return true;
+			return GoogleApiAvailability.Instance.IsGooglePlayServicesAvailable(this) == ConnectionResult.Success;
 		}
 
 		void CreateNotificationChannel()

@@ -11,9 +11,7 @@ namespace VirtualFidelityCard
 		{
 			if (Build.VERSION.SdkInt <= BuildVersionCodes.GingerbreadMr1)
 			{
-				int style = StyleNormal;
-				int theme = Resource.Style.Theme_AppCompat_Light_Dialog;
-				SetStyle(style, theme);
+				SetStyle(StyleNormal, Resource.Style.Theme_AppCompat_Light_Dialog);
 			}
 		}
 	}

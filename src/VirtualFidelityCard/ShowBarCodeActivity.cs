@@ -33,7 +33,6 @@ namespace VirtualFidelityCard {
                 Finish();
             };
 
-            // B39
             CreateBarCode();
             
         }

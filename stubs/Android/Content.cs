@@ -213,7 +213,6 @@ namespace Android.Net
 		Uri(string s) { this.s = s; }
 		public static Uri Parse(string uriString) => new Uri(uriString);
 		public string Scheme => s.IndexOf(':') > 0 ? s.Substring(0, s.IndexOf(':')) : null;
-		public string Query { get { var q = s.Split('#')[0]; int i = q.IndexOf('?'); return i < 0 ? null : WebUtility.UrlDecode(q.Substring(i + 1)); } }
 		public override string ToString() => s;
 	}
 

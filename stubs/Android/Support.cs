@@ -210,11 +210,9 @@ namespace Android.Support.V7.App
 			public int Position { get; internal set; } = -1;
 			public string Text { get; private set; }
 			public Java.Lang.Object Tag { get; private set; }
-			public View CustomView { get; private set; }
 			public Tab SetText(string text) { Text = text; return this; }
 			public Tab SetTabListener(ITabListener listener) { Listener = listener; return this; }
 			public Tab SetTag(Java.Lang.Object tag) { Tag = tag; return this; }
-			public Tab SetCustomView(View view) { CustomView = view; return this; }
 		}
 
 		public interface ITabListener

@@ -49,8 +49,7 @@ namespace VirtualFidelityCard.PlatformSpecific {
             try {
                 // Any failure reading Wi-Fi info, including a missing service, yields an empty
                 // string.
-                WifiInfo wifiInfo =
-                    (wifiInfo = ((WifiManager)ui.context.GetSystemService(Context.WifiService)).ConnectionInfo);
+                WifiInfo wifiInfo = ((WifiManager)ui.context.GetSystemService(Context.WifiService)).ConnectionInfo;
 
                 // Formats the address with dashes and upper case, e.g. "aa:bb:cc" becomes
                 // "AA-BB-CC".
@@ -120,9 +119,6 @@ namespace VirtualFidelityCard.PlatformSpecific {
             using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read)) {
                 Bitmap bitmap = BitmapFactory.DecodeStream(fs, null, options);
                 iv.SetImageBitmap(bitmap);
-
-                fs.Flush();
-                fs.Close();
             }
         }
     }
