@@ -61,12 +61,12 @@ namespace VirtualFidelityCard
 
             btBook.Text = "Prenota";
 
-            string retireMsg = "Confermi la prenotazione del premio?";
+            string bookMsg = "Confermi la prenotazione del premio?";
             // The handler captures this row's reward, so confirming books that exact RewardID even
             // if Items changes later.
             btBook.Click += delegate (object sender, EventArgs e) 
             {
-                VFCApp.UI.ConfirmMessage(retireMsg, () =>
+                VFCApp.UI.ConfirmMessage(bookMsg, () =>
                 {
                     // The dialog is dismissed before the booking job starts, so the booking runs
                     // with this fragment already closed.

@@ -25,7 +25,7 @@ namespace VirtualFidelityCard
     public class FragmentCustomerMoviments : MyDialogFragment
     {
         Timer keyTimer;
-        CustomerMoviments adapter;
+        CustomerMovimentsAdapter adapter;
         Spinner spPeriodType;
 
         public override void OnCreate(Bundle savedInstanceState)
@@ -39,7 +39,7 @@ namespace VirtualFidelityCard
 
             ListView lvMoviments = v.FindViewById<ListView>(Resource.Id.lvMoviments);
 
-            adapter = new CustomerMoviments(this.Activity);
+            adapter = new CustomerMovimentsAdapter(this.Activity);
             lvMoviments.Adapter = adapter;
 
             spPeriodType = v.FindViewById<Spinner>(Resource.Id.spPeriodType);
@@ -99,12 +99,12 @@ namespace VirtualFidelityCard
     /// Row adapter for transactions. Rows are recycled through convertView, so every line below
     /// sets both text and visibility for each field.
     /// </summary>
-    public class CustomerMoviments : BaseAdapter<CustomerMoviment>
+    public class CustomerMovimentsAdapter : BaseAdapter<CustomerMoviment>
     {
         public List<CustomerMoviment> Items;
         Activity context;
 
-        public CustomerMoviments(Activity context)
+        public CustomerMovimentsAdapter(Activity context)
         {
             this.context = context;
             Items = new List<CustomerMoviment>();

@@ -109,7 +109,7 @@ namespace VirtualFidelityCard
     /// </summary>
     public class FragmentStoresTab : FragmentTab
     {
-        StoresAdapter storeaAdapter;
+        StoresAdapter storesAdapter;
         Timer keyTimer;
 
         EditText etFind;
@@ -160,8 +160,8 @@ namespace VirtualFidelityCard
             // only after the page has finished loading.
             wbMap.LoadUrl("file:///android_asset/WebContent/map.html");
 
-            storeaAdapter = new StoresAdapter(this, null);
-            lvStores.Adapter = storeaAdapter;
+            storesAdapter = new StoresAdapter(this, null);
+            lvStores.Adapter = storesAdapter;
 
             tb = v.FindViewById<ToggleButton>(Resource.Id.tbStoreDisplay);
             tb.Checked = false;
@@ -220,10 +220,10 @@ namespace VirtualFidelityCard
 
         void ListViewItemClick(object sender, AdapterView.ItemClickEventArgs e)
         {
-            if (storeaAdapter[e.Position].HasPosition)
+            if (storesAdapter[e.Position].HasPosition)
             {
                 Intent i = new Intent(this.Activity, typeof(StoreMapActivity));
-                String p = VFCApp.Jobs.GetSingleStoreWebParameters(storeaAdapter[e.Position]);
+                String p = VFCApp.Jobs.GetSingleStoreWebParameters(storesAdapter[e.Position]);
                 i.PutExtra("params", p);
                 this.StartActivity(i);
             }
@@ -255,8 +255,8 @@ namespace VirtualFidelityCard
                     // Distances are updated before the list is sorted, so freshly searched stores
                     // are ordered by their distance too.
                     VFCApp.Jobs.UpdateStoresDistance();
-                    storeaAdapter.SetStores(VFCApp.FCData.CurrentStores);
-                    Activity.RunOnUiThread(() => { storeaAdapter.NotifyDataSetChanged(); });
+                    storesAdapter.SetStores(VFCApp.FCData.CurrentStores);
+                    Activity.RunOnUiThread(() => { storesAdapter.NotifyDataSetChanged(); });
                     return;
                 }
 
@@ -299,11 +299,11 @@ namespace VirtualFidelityCard
             // Waits 500 ms after loading the page before calling initialize, so the script has
             // time to be defined. Elapsed is attached after Start, but a 500 ms interval leaves
             // time for that.
-            System.Timers.Timer keyTimer = new System.Timers.Timer(500);
-            keyTimer.Start();
-            keyTimer.Elapsed += (sender, e) =>
+            System.Timers.Timer initTimer = new System.Timers.Timer(500);
+            initTimer.Start();
+            initTimer.Elapsed += (sender, e) =>
             {
-                keyTimer.Stop();
+                initTimer.Stop();
                 this.RunOnUiThread(() =>
                 {
                     update();

@@ -76,17 +76,17 @@ namespace VirtualFidelityCard
 				Log.Debug(TAG, "InstanceID token: " + FirebaseInstanceId.Instance.Token);
 
 				// Zero is sent as the BAID while the field is hidden.
-				int cs = 0;
+				int baID = 0;
 				if (etBAID.Visibility == Android.Views.ViewStates.Visible) {
 					// Blank, non-numeric or overflowing input gets the invalidBAID message.
-					if (!Int32.TryParse(etBAID.Text, out cs)) {
+					if (!Int32.TryParse(etBAID.Text, out baID)) {
 						VFCApp.UI.ShowMessage(Resources.GetString(Resource.String.invalidBAID), null);
 						return;
 					}
 				}
 				
 				VFCApp.Jobs.DoCustomerLogin(
-						new FidelityCardMobileLibrary.Models.CustomerAccount(etUsername.Text, etPassword.Text, cs),
+						new FidelityCardMobileLibrary.Models.CustomerAccount(etUsername.Text, etPassword.Text, baID),
 						cbStorePassword.Checked,
 						false,
 						(result) => { 

@@ -42,39 +42,39 @@ namespace VirtualFidelityCard {
         /// PureBarcode is false.
         /// </summary>
         private void CreateBarCode() {
-            BarcodeWriter<Bitmap> w = new BarcodeWriter<Bitmap> {
+            BarcodeWriter<Bitmap> writer = new BarcodeWriter<Bitmap> {
                 Format = BarcodeFormat.CODE_39,
                 Renderer = new BitmapRenderer()
             };
             
-            w.Options.PureBarcode = false;
+            writer.Options.PureBarcode = false;
 
-            Android.Views.Display d = WindowManager.DefaultDisplay;
+            Android.Views.Display display = WindowManager.DefaultDisplay;
             Point size = new Point();
             // Width comes from the screen size on API levels above 11, with a fixed 480 otherwise.
             if (Build.VERSION.SdkInt > BuildVersionCodes.Honeycomb) {
 
-                d.GetSize(size);
-                w.Options.Width = size.X;
-                w.Options.Height = 100;
+                display.GetSize(size);
+                writer.Options.Width = size.X;
+                writer.Options.Height = 100;
                 // The height drops to 50 only when the width is below 50 pixels.
-                if (w.Options.Width < 50)
+                if (writer.Options.Width < 50)
                 {
-                    w.Options.Height = 50;
+                    writer.Options.Height = 50;
                 }
             } else  {
-                w.Options.Width = 480;
-                w.Options.Height = 100;
+                writer.Options.Width = 480;
+                writer.Options.Height = 100;
             }
 
-            w.Options.Margin = 1;
+            writer.Options.Margin = 1;
             // This assignment replaces whichever width was chosen above, so the bitmap is always
             // 480 wide.
-            w.Options.Width = 480;
+            writer.Options.Width = 480;
 
             // The code is upper-cased before encoding, while the label below shows the code as
             // stored.
-            Bitmap bitmap = w.Write(VFCApp.FCData.CustomerLoginResult.Customer.CardCode.ToUpper());
+            Bitmap bitmap = writer.Write(VFCApp.FCData.CustomerLoginResult.Customer.CardCode.ToUpper());
             ivBarCode.SetImageBitmap(bitmap);
             tvCardCode.Text = Resources.GetString(Resource.String.CardCode) + ": " + VFCApp.FCData.CustomerLoginResult.Customer.CardCode;
         }

@@ -148,13 +148,13 @@ namespace VirtualFidelityCard.PlatformSpecific {
         }
 
         /// <summary>
-        /// Twoes the chance confirm message.
+        /// Asks the user to choose one of two options.
         /// </summary>
         /// <param name="msg">Message.</param>
-        /// <param name="option1">Option1.</param>
-        /// <param name="option2">Option2.</param>
-        /// <param name="actionOn1">Action on1.</param>
-        /// <param name="actionOn2">Action on2.</param>
+        /// <param name="option1">Text of the first option.</param>
+        /// <param name="option2">Text of the second option.</param>
+        /// <param name="actionOn1">Action on the first option.</param>
+        /// <param name="actionOn2">Action on the second option.</param>
         public override void TwoChanceConfirmMessage(string msg, string option1, string option2, Action actionOn1, Action actionOn2) {
             if (msg != null && msg != "") {
                 context.RunOnUiThread(() => {
