@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -64,7 +65,7 @@ namespace Android.App
 		public bool IsFinishing { get; private set; }
 		public LayoutInflater LayoutInflater => new LayoutInflater(this);
 		public MenuInflater MenuInflater => new MenuInflater(this);
-		public IWindowManager WindowManager => new Wm(GetType().GetCustomAttributes(typeof(ActivityAttribute), true).OfType<ActivityAttribute>().FirstOrDefault()?.ScreenOrientation == ScreenOrientation.Landscape);
+		public IWindowManager WindowManager => new Wm(GetType().GetCustomAttribute<ActivityAttribute>()?.ScreenOrientation == ScreenOrientation.Landscape);
 		public View CurrentFocus => D.Focused != null && Windows().Contains(D.Focused.Root) ? D.Focused : null;
 
 		string called;
@@ -125,14 +126,13 @@ namespace Android.App
 		internal readonly Activity Owner;
 		internal string Title;
 		internal View Root;
-		internal Action Dismissed, Cancelled;
+		internal Action Dismissed;
 		Window window;
 
 		public Dialog(Context context) { Owner = context as Activity; }
 		public Window Window => window ??= new Window();
 		public bool IsShowing => Owner != null && Owner.Dialogs.Contains(this);
 		public void SetTitle(string title) => Title = title;
-		public void SetTitle(Java.Lang.ICharSequence title) => Title = title?.ToString();
 		public void SetContentView(View view) => Root = view;
 
 		public void Show()
@@ -143,7 +143,7 @@ namespace Android.App
 		}
 
 		public void Dismiss() { if (Owner != null && Owner.Dialogs.Remove(this)) Dismissed?.Invoke(); }
-		public void Cancel() { if (IsShowing) Cancelled?.Invoke(); Dismiss(); }
+		public void Cancel() => Dismiss();
 		internal void Hide() => Owner?.Dialogs.Remove(this);
 	}
 
@@ -165,14 +165,13 @@ namespace Android.App
 		{
 			readonly AlertDialog d;
 			public Builder(Context context) { d = new AlertDialog(context); }
-			public Builder SetTitle(string title) { d.Title = title; return this; }
 			public Builder SetTitle(Java.Lang.ICharSequence title) { d.Title = title?.ToString(); return this; }
 			public Builder SetMessage(string message) { d.Message = message; return this; }
 			public Builder SetMessage(Java.Lang.ICharSequence message) { d.Message = message?.ToString(); return this; }
-			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => B(-1, text, handler);
-			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => B(-2, text, handler);
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => B(-3, text, handler);
-			Builder B(int which, string text, EventHandler<DialogClickEventArgs> h)
+			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => AddButton(-1, text, handler);
+			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => AddButton(-2, text, handler);
+			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => AddButton(-3, text, handler);
+			Builder AddButton(int which, string text, EventHandler<DialogClickEventArgs> h)
 			{
 				d.Buttons.RemoveAll(x => x.Which == which);
 				d.Buttons.Add((which, text, h));
@@ -212,9 +211,8 @@ namespace Android.App
 
 	public class NotificationChannel : Java.Lang.Object
 	{
-		public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; }
+		public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; }
 		public string Id { get; }
-		public string Name { get; }
 		public string Description { get; set; }
 	}
 
@@ -223,7 +221,6 @@ namespace Android.App
 		readonly Droid d;
 		internal NotificationManager(Droid d) { this.d = d; }
 		public void CreateNotificationChannel(NotificationChannel channel) { lock (d.Channels) d.Channels.Add(channel.Id); }
-		public void Notify(int id, Notification notification) => Notification.Post(d, id, notification);
 	}
 
 	[Flags]

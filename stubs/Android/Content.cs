@@ -98,8 +98,7 @@ namespace Android.Content
 
 	public class DialogClickEventArgs : EventArgs
 	{
-		public DialogClickEventArgs(int which) { Which = which; }
-		public int Which { get; }
+		public DialogClickEventArgs(int which) { }
 	}
 }
 
@@ -109,9 +108,7 @@ namespace Android.Content.PM
 
 	public class PackageInfo : Java.Lang.Object
 	{
-		public string PackageName { get; internal set; }
 		public int VersionCode { get; internal set; }
-		public string VersionName { get; internal set; }
 	}
 
 	public class PackageManager : Java.Lang.Object
@@ -122,7 +119,7 @@ namespace Android.Content.PM
 		{
 			var m = d.Res.Manifest();
 			if ((string)m.Attribute("package") != packageName) throw new InvalidOperationException("NameNotFoundException: " + packageName);
-			return new PackageInfo { PackageName = packageName, VersionCode = (int?)m.Attribute(Android.Runtime.Res.A + "versionCode") ?? 0, VersionName = (string)m.Attribute(Android.Runtime.Res.A + "versionName") };
+			return new PackageInfo { VersionCode = (int?)m.Attribute(Android.Runtime.Res.A + "versionCode") ?? 0 };
 		}
 	}
 }
@@ -172,9 +169,9 @@ namespace Android.Util
 
 	public static class Log
 	{
-		static int W(string level, string tag, string msg) { Droid.Current?.AddLog(level + "/" + tag + ": " + msg); return 0; }
-		public static int Debug(string tag, string msg) => W("D", tag, msg);
-		public static int Debug(string tag, string format, params object[] args) => W("D", tag, string.Format(format, args));
+		static int Write(string level, string tag, string msg) { Droid.Current?.AddLog(level + "/" + tag + ": " + msg); return 0; }
+		public static int Debug(string tag, string msg) => Write("D", tag, msg);
+		public static int Debug(string tag, string format, params object[] args) => Write("D", tag, string.Format(format, args));
 	}
 }
 
@@ -194,8 +191,7 @@ namespace Android.Text
 
 	public class AfterTextChangedEventArgs : EventArgs
 	{
-		public AfterTextChangedEventArgs(IEditable editable) { Editable = editable; }
-		public IEditable Editable { get; }
+		public AfterTextChangedEventArgs(IEditable editable) { }
 	}
 }
 
@@ -255,8 +251,7 @@ namespace Android.Locations
 
 	public class Location : Java.Lang.Object
 	{
-		public Location(string provider) { Provider = provider; }
-		public string Provider { get; }
+		public Location(string provider) { }
 		public double Latitude { get; set; }
 		public double Longitude { get; set; }
 	}

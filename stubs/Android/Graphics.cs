@@ -22,7 +22,6 @@ namespace Android.Graphics
 	public class Point : Java.Lang.Object
 	{
 		public Point() { }
-		public Point(int x, int y) { X = x; Y = y; }
 		public int X { get; set; }
 		public int Y { get; set; }
 	}
@@ -43,9 +42,6 @@ namespace Android.Graphics
 		public class Options : Java.Lang.Object
 		{
 			public int InSampleSize { get; set; }
-			public bool InJustDecodeBounds { get; set; }
-			public int OutWidth { get; set; }
-			public int OutHeight { get; set; }
 		}
 
 		// Reads the image size from a PNG or JPEG header; no pixels are decoded.
@@ -64,7 +60,6 @@ namespace Android.Graphics
 			int s = 1;
 			while (s * 2 <= (opts?.InSampleSize ?? 1)) s *= 2;
 			w = Math.Max(1, w / s); h = Math.Max(1, h / s);
-			if (opts != null) { opts.OutWidth = w; opts.OutHeight = h; if (opts.InJustDecodeBounds) return null; }
 			return new Bitmap(w, h);
 		}
 	}

@@ -5,11 +5,9 @@ namespace Java.Lang
 	{
 		internal object Value;
 		public Object() { }
-		public Object(System.IntPtr handle, Android.Runtime.JniHandleOwnership transfer) { }
 		public static implicit operator Object(int v) => new Object { Value = v };
 		public static implicit operator Object(string v) => v == null ? null : new Object { Value = v };
 		public static explicit operator int(Object o) => System.Convert.ToInt32(o.Value);
-		public static explicit operator string(Object o) => o?.ToString();
 		public override string ToString() => Value != null ? Value.ToString() : GetType().Name;
 	}
 

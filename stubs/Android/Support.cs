@@ -47,10 +47,9 @@ namespace Android.Support.V4.App
 	{
 		public const int StyleNormal = 0;
 		internal bool Dismissed;
-		internal int Style;
 		public Android.App.Dialog Dialog { get; private set; }
 		internal bool ShowsDialog => ContainerId == 0;
-		public void SetStyle(int style, int theme) => Style = style;
+		public void SetStyle(int style, int theme) { }
 
 		public int Show(FragmentTransaction transaction, string tag) { Dismissed = false; return transaction.Add(this, tag).Commit(); }
 
@@ -209,10 +208,9 @@ namespace Android.Support.V7.App
 			internal ITabListener Listener;
 			public int Position { get; internal set; } = -1;
 			public string Text { get; private set; }
-			public Java.Lang.Object Tag { get; private set; }
 			public Tab SetText(string text) { Text = text; return this; }
 			public Tab SetTabListener(ITabListener listener) { Listener = listener; return this; }
-			public Tab SetTag(Java.Lang.Object tag) { Tag = tag; return this; }
+			public Tab SetTag(Java.Lang.Object tag) => this;
 		}
 
 		public interface ITabListener

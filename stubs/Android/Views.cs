@@ -24,10 +24,8 @@ namespace Android.Views
 	{
 		internal readonly Droid D = Droid.Current;
 		internal ViewGroup parent;
-		internal Color? Background;
 
-		public View(Context context) { Context = context; }
-		public Context Context { get; }
+		public View(Context context) { }
 		public int Id { get; set; }
 		public ViewStates Visibility { get; set; }
 		public Java.Lang.Object Tag { get; set; }
@@ -61,7 +59,7 @@ namespace Android.Views
 		}
 
 		public virtual bool PerformClick() { if (Click == null) return false; Click(this, EventArgs.Empty); return true; }
-		public void SetBackgroundColor(Color color) => Background = color;
+		public void SetBackgroundColor(Color color) { }
 		public View FindViewById(int id) => id == 0 ? null : Find(id);
 		public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 		internal virtual View Find(int id) => Id == id ? this : null;
@@ -189,8 +187,7 @@ namespace Android.Widget
 
 		public class CheckedChangeEventArgs : EventArgs
 		{
-			public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-			public bool IsChecked { get; }
+			public CheckedChangeEventArgs(bool isChecked) { }
 		}
 	}
 
@@ -218,7 +215,6 @@ namespace Android.Widget
 	public interface IAdapter
 	{
 		int Count { get; }
-		Java.Lang.Object GetItem(int position);
 		long GetItemId(int position);
 		View GetView(int position, View convertView, ViewGroup parent);
 	}
@@ -228,7 +224,6 @@ namespace Android.Widget
 	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
 	{
 		public abstract int Count { get; }
-		public abstract Java.Lang.Object GetItem(int position);
 		public abstract long GetItemId(int position);
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
 		public virtual void NotifyDataSetChanged() { }
@@ -237,7 +232,6 @@ namespace Android.Widget
 	public abstract class BaseAdapter<T> : BaseAdapter
 	{
 		public abstract T this[int position] { get; }
-		public override Java.Lang.Object GetItem(int position) => new Java.Lang.Object { Value = this[position] };
 	}
 
 	public abstract class AdapterView : ViewGroup
@@ -256,15 +250,13 @@ namespace Android.Widget
 
 		public class ItemClickEventArgs : EventArgs
 		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { View = view; Position = position; }
-			public View View { get; }
+			public ItemClickEventArgs(AdapterView parent, View view, int position, long id) { Position = position; }
 			public int Position { get; }
 		}
 
 		public class ItemSelectedEventArgs : EventArgs
 		{
-			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { Position = position; }
-			public int Position { get; }
+			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) { }
 		}
 	}
 
