@@ -20,12 +20,10 @@ namespace VirtualFidelityCard
 		{
 			public DateTime? Date;
 
-			Context context;
 			EventHandler<DialogClickEventArgs> onSet;
 
 			public DatePickerDialogFragment(Context context, DateTime? date, EventHandler<DialogClickEventArgs> onSet)
 			{
-				this.context = context;
 				this.Date = date;
 				this.onSet = onSet;
 			}
